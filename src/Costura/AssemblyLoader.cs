@@ -194,6 +194,7 @@ namespace Costura
 
         static int isAttached;
 
+        [System.Runtime.CompilerServices.ModuleInitializer]
         public static void Attach()
         {
             // Interlocked.Exchange lets only the first caller subscribe, even when calls are

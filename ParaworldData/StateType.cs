@@ -1,0 +1,10 @@
+namespace ParaworldData
+{
+    public enum StateType
+    {
+        Launching,
+        Menu,
+        Lobby,
+        Ingame
+    }
+}
