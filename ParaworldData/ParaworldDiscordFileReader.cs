@@ -39,11 +39,8 @@ namespace ParaworldData
                     DateTime writeTime = File.GetLastWriteTimeUtc(FilePath);
                     if (writeTime != lastWriteTime)
                     {
-                        // Read before the time is taken, so a file still locked by the game is
-                        // read again on the next pass.
-                        string[] lines = File.ReadAllLines(FilePath);
                         lastWriteTime = writeTime;
-                        StateChanged?.Invoke(lines);
+                        StateChanged?.Invoke(File.ReadAllLines(FilePath));
                     }
                 }
                 catch (Exception e)
