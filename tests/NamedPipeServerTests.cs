@@ -1,4 +1,5 @@
 using System.Text;
+using System.Threading;
 using PWClientFake;
 using Xunit;
 
@@ -20,6 +21,11 @@ namespace PWClient.Tests
                     Assert.Equal(text, Encoding.UTF8.GetString(Helpers.ReadBytes(client, text.Length)));
                     Assert.Equal(new byte[3], Helpers.ReadBytes(client, 3));
                 }
+                // The first cuts the five-second wait short, so the server finds the client gone;
+                // the second comes while it waits for a new one, as a helper restart does.
+                Thread.Sleep(500);
+                server.CheckConnected();
+                Thread.Sleep(500);
                 server.CheckConnected();
                 using (var client = Helpers.ConnectPipe())
                     Assert.Equal(text, Helpers.ReadFrame(client));

@@ -33,6 +33,8 @@ namespace PWClient.Tests
                 RedirectStandardOutput = true
             };
             startInfo.EnvironmentVariables["PATH"] = helper + ":" + startInfo.EnvironmentVariables["PATH"];
+            // Mono's pipe is a socket in the temp folder; the child's own keeps this process's free.
+            startInfo.EnvironmentVariables["TMPDIR"] = folder;
             using (var process = Process.Start(startInfo))
             {
                 Assert.True(process.WaitForExit(30000));

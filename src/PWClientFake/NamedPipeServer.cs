@@ -103,11 +103,15 @@ namespace PWClientFake
                         using (_ctsSender = new CancellationTokenSource())
                         {
                             await Task.Delay(TimeSpan.FromSeconds(5), _ctsSender.Token);
-                            _ctsSender = null;
                         }
                     }
                     catch (TaskCanceledException)
                     {
+                    }
+                    finally
+                    {
+                        // Also after a cut-short wait, so no one cancels the disposed source.
+                        _ctsSender = null;
                     }
                 }
             }
