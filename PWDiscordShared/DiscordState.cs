@@ -10,7 +10,7 @@ namespace PWDiscordShared
         /// <summary>
         /// What the player does, e.g. "In a game (SEK)".
         /// </summary>
-        public string Details { get; set; } = "";
+        public string Details { get; set; }
         /// <summary>
         /// The detail line, e.g. the map's name; null when there is none.
         /// </summary>

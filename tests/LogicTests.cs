@@ -15,6 +15,9 @@ namespace PWClient.Tests
         {
             string directory = Environment.CurrentDirectory;
             Environment.CurrentDirectory = Helpers.NewFolder();
+            var output = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
             try
             {
                 // As Main does, so the loops run on their own context, not the test's.
@@ -33,11 +36,13 @@ namespace PWClient.Tests
                     Assert.Equal("In a game (SEK)", (string)ingame["Details"]);
                     Assert.Equal("Castle Hill", (string)ingame["State"]);
                     Assert.Equal((DateTime)launching["Start"], (DateTime)ingame["Start"]);
+                    Assert.Contains("State changed: Ingame", log.ToString());
                 }
             }
             finally
             {
                 Environment.CurrentDirectory = directory;
+                Console.SetOut(output);
             }
         }
     }
