@@ -18,12 +18,10 @@ namespace ParaworldData
 
         public ParaworldState ParseState(string[] lines)
         {
-            string? typeName = Enum.GetNames(typeof(StateType))
-                .FirstOrDefault(x => lines.Length > 0 && string.Equals(x, lines[0], StringComparison.OrdinalIgnoreCase));
-            if (typeName == null)
+            if (lines.Length == 0 || !Enum.GetNames(typeof(StateType)).Contains(lines[0], StringComparer.OrdinalIgnoreCase))
                 throw new FormatException("Unknown state: " + lines.FirstOrDefault());
 
-            return _factory.State((StateType)Enum.Parse(typeof(StateType), typeName), lines.Skip(1).FirstOrDefault());
+            return _factory.State((StateType)Enum.Parse(typeof(StateType), lines[0], true), lines.Skip(1).FirstOrDefault());
         }
     }
 }
