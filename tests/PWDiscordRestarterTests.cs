@@ -17,8 +17,8 @@ namespace PWClient.Tests
             string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PWDiscordRestarter.Folder);
             string starts = Path.Combine(Helpers.NewFolder(), "starts.txt");
             Directory.CreateDirectory(folder);
-            // The second start stays, so Dispose has a live helper to kill.
-            Helpers.WriteScript(Path.Combine(folder, "PWDiscord.exe"), $"echo \"$@\" >> '{starts}'\n[ $(wc -l < '{starts}') -lt 2 ] || exec sleep 60");
+            // Only the second start stays, so Dispose has a live helper to kill; the third ends at once.
+            Helpers.WriteScript(Path.Combine(folder, "PWDiscord.exe"), $"echo \"$@\" >> '{starts}'\n[ $(wc -l < '{starts}') -ne 2 ] || exec sleep 60");
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", folder + ":" + path);
             int restarted = 0;
@@ -31,6 +31,13 @@ namespace PWClient.Tests
                     for (int i = 0; i < 150 && !(File.Exists(starts) && File.ReadAllLines(starts).Length >= 2); i++)
                         await Task.Delay(100);
                     restarter.Dispose();
+
+                    // Dispose also holds when the helper has just ended.
+                    var ended = new PWDiscordRestarter(1234, true);
+                    for (int i = 0; i < 50 && File.ReadAllLines(starts).Length < 3; i++)
+                        await Task.Delay(100);
+                    await Task.Delay(500);
+                    ended.Dispose();
                 });
             }
             finally

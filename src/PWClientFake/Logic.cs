@@ -17,7 +17,7 @@ namespace PWClientFake
         private readonly ParaworldStateParser _parser;
         private readonly NamedPipeServer _nps;
         private readonly PWDiscordRestarter _pwdr;
-        private readonly ParaworldDiscordFileReader _fileReader = new ParaworldDiscordFileReader();
+        private readonly ParaworldDiscordFileReader _fileReader;
         /// <summary>
         /// Captured once, so every state sent measures elapsed time from the same origin.
         /// </summary>

@@ -57,7 +57,7 @@ namespace PWClientFake
             {
                 try
                 {
-                    var pipeServer = new NamedPipeServerStream(PIPE_NAME, PipeDirection.Out, NamedPipeServerStream.MaxAllowedServerInstances);
+                    using var pipeServer = new NamedPipeServerStream(PIPE_NAME, PipeDirection.Out, NamedPipeServerStream.MaxAllowedServerInstances);
 
                     Console.WriteLine("Waiting...");
                     // The connecter token is cancelled only by Dispose, which turns a pending wait
@@ -85,7 +85,7 @@ namespace PWClientFake
 
             // A write to a disconnected client throws, which ends this loop through the caller's
             // catch.
-            while (namedPipeServerStream.IsConnected)
+            while (namedPipeServerStream.IsConnected && !_disposed)
             {
                 if (_lastMessage != null && _lastMessage != lastMessageSent)
                 {

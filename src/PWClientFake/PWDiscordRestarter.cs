@@ -38,6 +38,7 @@ namespace PWClientFake
                 {
                     if (_process == null || _process.HasExited)
                     {
+                        _process?.Dispose();
                         _process = null; //garbage collect
 
                         // The helper receives this process's id, the game client's id and a 0/1
@@ -68,7 +69,7 @@ namespace PWClientFake
             // The loop notices this only after its current five-second delay ends.
             _running = false;
 
-            if (_process != null)
+            if (_process != null && !_process.HasExited)
             {
                 _process.Kill();
                 _process = null;

@@ -28,7 +28,7 @@ namespace PWClientFake
 
             try
             {
-                Process p = Process.Start("PWClient2.exe", string.Join(" ", args));
+                Process p = Process.Start("PWClient2.exe", string.Join(" ", args.Select(x => x.Contains(" ") ? $"\"{x}\"" : x)));
                 int procPwClient2Id = p.Id;
 
                 var asyncContextThread = new AsyncContextThread();
